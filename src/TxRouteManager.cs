@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO.IsolatedStorage;
 using AlroVia.Modules.Generic;
 using AlroVia.Modules.NavCore;
-using System.Windows.Controls;
 
 namespace AlroVia.Modules.NavCore
 {
