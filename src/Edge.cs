@@ -198,7 +198,7 @@ namespace AlroVia.Modules.NavCore
                 offset += TxMath.GetBytes(-1, buf, offset); // -1 to denote NULL in length representation
             }
 
-            buf[offset++] = Convert.ToByte((edge.SpeedLimit >> 1) - 128);   // Assumes the limit is never greater than 256 mph.
+            buf[offset++] = unchecked((byte)((edge.SpeedLimit >> 1) - 128));   // Half the limit, signed: 0 to 510 fit.
             buf[offset++] = Convert.ToByte(edge.RoadType);
 
             offset += TxMath.GetBytes(edge.Points.Length / 2 - 1, buf, offset);
@@ -278,7 +278,7 @@ namespace AlroVia.Modules.NavCore
 
 
             // Extract Speed Limit and Road Type.
-            edge.SpeedLimit = buff[offset++] + 128 << 1;
+            edge.SpeedLimit = (sbyte)buff[offset++] + 128 << 1;
             edge.RoadType = Convert.ToSByte(buff[offset++]);
 
             // Extract the points.

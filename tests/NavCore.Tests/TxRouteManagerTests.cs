@@ -1,3 +1,4 @@
+using System.Linq;
 using AlroVia.Modules.Generic;
 using AlroVia.Modules.NavCore;
 using Xunit;
@@ -15,6 +16,56 @@ namespace AlroVia.Modules.NavCore.Tests
                 node.addValue(value);
             }
             return node;
+        }
+
+        private static byte[] EdgeRecord(int id, int nameId, int aliasId, int speedLimit, int lat)
+        {
+            return Edge.ToBinaryBuffer(new Edge { ID = id, StreetNameID = nameId, StreetAliasID = aliasId,
+                SpeedLimit = speedLimit, Points = new[] { lat, -7400000, lat + 100, -7400000 } });
+        }
+
+        [Fact]
+        public void RouteDataResolvesRoutesUpToTheFirstUnknownEdge()
+        {
+            TxRouteManager manager = TxRouteManager.GetInstance();
+            manager.ClearRoutes();
+            TxNode edges = new TxNode();
+            edges.setBinData(EdgeRecord(1, 10, NavConstants.NULL_ID, 50, 4000000)
+                .Concat(EdgeRecord(2, 11, 10, 60, 4000100))
+                .Concat(EdgeRecord(1, 11, 11, 30, 4000000)).ToArray());
+            TxNode names = new TxNode();
+            names.setBinData(new byte[] { 10, 0, 0, 0, 11, 0, 0, 0 });
+            names.addMsg("Main St");
+            names.addMsg("Route 9");
+            TxNode data = new TxNode();
+            data.addChild(edges);
+            data.addChild(names);
+            manager.AppendRouteData(data);
+
+            Assert.Equal(50, manager.GetEdge(1).SpeedLimit); // the first record of an id wins
+            Assert.Null(manager.GetEdge(99));
+            Assert.Null(manager.GetString(12));
+
+            Route route = new Route { RouteSegments = new[] {
+                new RouteSegment { EdgeIDs = new[] { 1 }, StreetNameID = 10, StreetAliasID = 11, Length = 100 },
+                new RouteSegment { EdgeIDs = new[] { 2, 1 }, StreetNameID = 11, StreetAliasID = NavConstants.NULL_ID, Length = 200 },
+                new RouteSegment { EdgeIDs = new[] { 99 }, StreetNameID = 10, Length = 300 } } };
+            manager.SetRoutes(new[] { route });
+            manager.ResolveRoutes();
+
+            RouteSegment[] segments = route.RouteSegments;
+            Assert.Equal(new[] { "Main St", "Route 9" }, new[] { segments[0].StreetName, segments[0].StreetAlias });
+            Assert.Null(segments[1].StreetAlias);
+            Assert.Equal(new[] { 2, 1 }, segments[1].Edges.Select(e => e.ID));
+            Assert.Equal(new[] { "Route 9", "Main St" }, new[] { segments[1].Edges[0].StreetName, segments[1].Edges[0].StreetAlias });
+            Assert.Equal(new[] { 600, 500, 300 }, segments.Select(s => s.DistanceToDest));
+            Assert.Equal(new[] { true, true, false }, segments.Select(s => s.IsEdgeResolved));
+            Assert.Null(segments[2].Edges);
+            Assert.Equal(1, route.GetLastResolvedSegmentIndex(0));
+
+            manager.ClearRoutes();
+            Assert.Null(manager.GetEdge(1));
+            Assert.Null(manager.GetString(10));
         }
 
         [Fact]
