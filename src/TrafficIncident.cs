@@ -120,10 +120,14 @@ namespace AlroVia.Modules.NavCore
             node.addMsg(Msg);
             node.addMsg(CrossStreet);
             // Children are written street first, then location, matching the read order; if only
-            // location audio is set it lands at index 0 and reads back as street audio.
+            // location audio is set an empty street node keeps it at index 1.
             if (StreetAudio != null)
             {
                 node.addChild(StreetAudio);
+            }
+            else if (LocationAudio != null)
+            {
+                node.addChild(new TxNode());
             }
             if (LocationAudio != null)
             {

@@ -37,5 +37,22 @@ namespace AlroVia.Modules.NavCore.Tests
             Assert.Same(street, incident.StreetAudio);
             Assert.Same(location, incident.LocationAudio);
         }
+
+        [Fact]
+        public void LocationAudioWithoutStreetAudioReadsBackAsLocationAudio()
+        {
+            TxNode location = new TxNode();
+            location.addMsg("location");
+            TrafficIncident incident = new TrafficIncident { Msg = "Closed", LocationAudio = location };
+
+            TrafficIncident read = new TrafficIncident();
+            read.FromTxNode(incident.ToTxNode());
+            Assert.Same(location, read.LocationAudio);
+            Assert.NotSame(location, read.StreetAudio);
+
+            read.FromTxNode(new TrafficSegment().ToTxNode()); // a node of another type changes nothing
+            Assert.Equal("Closed", read.Msg);
+            Assert.Same(location, read.LocationAudio);
+        }
     }
 }
