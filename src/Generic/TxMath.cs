@@ -30,16 +30,18 @@ namespace AlroVia.Modules.Generic
             {
                 length = 4;
             }
-            for (int i = 0; i < length; i++)
-            {
-                buf[offset + i] = (byte)(value >> (i << 3));
-            }
+            PutBytes(value, buf, offset, length);
             return length;
         }
 
         public static void GetBytes32(int value, byte[] buf, int offset)
         {
-            for (int i = 0; i < 4; i++)
+            PutBytes(value, buf, offset, 4);
+        }
+
+        private static void PutBytes(int value, byte[] buf, int offset, int length)
+        {
+            for (int i = 0; i < length; i++)
             {
                 buf[offset + i] = (byte)(value >> (i << 3));
             }
