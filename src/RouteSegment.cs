@@ -14,7 +14,7 @@ namespace AlroVia.Modules.NavCore
         {
             get
             {
-                if (_cosLat == 0 && _edges.Length > 0)
+                if (_cosLat == 0 && _edges != null && _edges.Length > 0)
                 {
                     _cosLat = TxMath.GetCosLat(Edges[0].Points[0]);
                 }

@@ -28,6 +28,7 @@ namespace AlroVia.Modules.NavCore.Tests
             Route.AppendEdgeToRoute(route, node);
             Route read = new Route();
             read.FromTxNode(node);
+            Assert.Equal(0, read.RouteSegments[0].CosLat);
             Route.ExtractEdgeFromTxnode(read, node);
 
             Assert.Equal(new[] { 17, 1765650000, -12, 34 }, new[] { read.RouteID, read.OriginSecTimeStamp, read.OriginVn, read.OriginVe });
@@ -47,6 +48,7 @@ namespace AlroVia.Modules.NavCore.Tests
             }
             Assert.Equal("Turn left", read.RouteSegments[0].ActionAudio.msgAt(0));
             Assert.NotNull(read.RouteSegments[1].InfoAudio);
+            Assert.Equal(TxMath.GetCosLat(4000000), read.RouteSegments[0].CosLat);
         }
     }
 }
