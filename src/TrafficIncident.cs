@@ -61,7 +61,7 @@ namespace AlroVia.Modules.NavCore
         public virtual void FromTxNode(TxNode node)
         {
             // A null node or one of another type leaves every field unchanged.
-            if (node != null && 54 == node.getNodeType())
+            if (node != null && NavConstants.TYPE_TRAFFIC_INCIDENT == node.getNodeType())
             {
                 //Type, Severity, LaneClosed, ID, Latitude, Longitude, EdgeID, Delay
                 Type = (byte)node.valueAt(1);
@@ -100,7 +100,7 @@ namespace AlroVia.Modules.NavCore
             TxNode node = new TxNode();
 
             // The type tag must come first so FromTxNode's type check and value offsets line up.
-            node.addValue(54);
+            node.addValue(NavConstants.TYPE_TRAFFIC_INCIDENT);
             // Type
             node.addValue(Type);
             // Severity

@@ -42,7 +42,7 @@ namespace AlroVia.Modules.NavCore
         public virtual void FromTxNode(TxNode node)
         {
             // Unlike TrafficIncident, a null node is not checked here and throws.
-            if (55 == node.getNodeType())
+            if (NavConstants.TYPE_TRAFFIC_SEGMENT == node.getNodeType())
             {
                 //Length, PostedSpeed, Delay, TravelTime, AvgSpeed, SlowestSpeed, JamTrend
                 Length = (int)node.valueAt(1);
@@ -95,7 +95,7 @@ namespace AlroVia.Modules.NavCore
 
             // Type tag first; the eight fields follow in the order FromTxNode reads them from
             // index 1.
-            node.addValue(55);
+            node.addValue(NavConstants.TYPE_TRAFFIC_SEGMENT);
             //Length, PostedSpeed, Delay, TravelTime, AvgSpeed, SlowestSpeed, JamTrend
             node.addValue(Length);
             node.addValue(PostedSpeed);

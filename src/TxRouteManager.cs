@@ -35,7 +35,7 @@ namespace AlroVia.Modules.NavCore
                 // Any non-empty rule list is trusted to hold at least five values; a shorter list
                 // makes these getters throw.
                 if (_trafficRules != null && _trafficRules.Count > 0)
-                    return _trafficRules[2];
+                    return _trafficRules[NavConstants.RULE_INCIDENT_GROUPING_DISTANCE];
                 else
                     return DEFAULT_INCIDENT_GROUPING_DISTANCE;
             }
@@ -45,7 +45,7 @@ namespace AlroVia.Modules.NavCore
             get
             {
                 if (_trafficRules != null && _trafficRules.Count > 0)
-                    return _trafficRules[3];
+                    return _trafficRules[NavConstants.RULE_INCIDENT_IGNORE_DISTANCE];
                 else
                     return DEFAULT_INCIDENT_IGNORE_DISTANCE;
             }
@@ -55,7 +55,7 @@ namespace AlroVia.Modules.NavCore
             get
             {
                 if (_trafficRules != null && _trafficRules.Count > 0)
-                    return _trafficRules[0];
+                    return _trafficRules[NavConstants.RULE_ALERT_RETRIEVAL_FREQUENCY];
                 else
                     return DEFAULT_ALERT_RETRIEVAL_FREQUENCY;
             }
@@ -65,7 +65,7 @@ namespace AlroVia.Modules.NavCore
             get
             {
                 if (_trafficRules != null && _trafficRules.Count > 0)
-                    return _trafficRules[1];
+                    return _trafficRules[NavConstants.RULE_FIRST_ALERT_DELAY];
                 else
                     return DEFAULT_FIRST_ALERT_DELAY;
             }
@@ -75,7 +75,7 @@ namespace AlroVia.Modules.NavCore
             get
             {
                 if (_trafficRules != null && _trafficRules.Count > 0)
-                    return _trafficRules[4];
+                    return _trafficRules[NavConstants.RULE_SHOW_TRAFFIC_LOGO];
                 else
                     return 0;
             }
@@ -342,20 +342,20 @@ namespace AlroVia.Modules.NavCore
                         _thresholdRules[i - 1] = (byte)child.valueAt(i - 18);
                     }
 
-                    _thresholdRules[28] = (int)child.valueAt(11);
-                    _thresholdRules[29] = (int)child.valueAt(12);
-                    _thresholdRules[30] = (int)child.valueAt(13);
-                    _thresholdRules[31] = (int)child.valueAt(14);
-                    _thresholdRules[32] = (int)child.valueAt(15);
-                    _thresholdRules[33] = (int)child.valueAt(16);
-                    _thresholdRules[34] = (int)child.valueAt(17);
-                    _thresholdRules[35] = (int)child.valueAt(18);
-                    _thresholdRules[36] = (int)child.valueAt(19);
-                    _thresholdRules[37] = (int)child.valueAt(20);
-                    _thresholdRules[38] = (int)child.valueAt(21);
-                    _thresholdRules[39] = (int)child.valueAt(22);
-                    _thresholdRules[40] = (int)child.valueAt(23);
-                    _thresholdRules[41] = (int)child.valueAt(24);
+                    _thresholdRules[NavConstants.RULE_SECTION_TRIGGER] = (int)child.valueAt(11);
+                    _thresholdRules[NavConstants.RULE_NEW_ROUTE_RANGE] = (int)child.valueAt(12);
+                    _thresholdRules[NavConstants.RULE_REGAIN_RANGE] = (int)child.valueAt(13);
+                    _thresholdRules[NavConstants.RULE_MIN_GPS_THRESH] = (int)child.valueAt(14);
+                    _thresholdRules[NavConstants.RULE_ADI_NEW_ROUTE_THRESHOLD] = (int)child.valueAt(15);
+                    _thresholdRules[NavConstants.RULE_COMMUNICATION_DELAY_TIME] = (int)child.valueAt(16);
+                    _thresholdRules[NavConstants.RULE_GPS_GAIN_FACTOR] = (int)child.valueAt(17);
+                    _thresholdRules[NavConstants.RULE_GPS_GAIN_SCALE] = (int)child.valueAt(18);
+                    _thresholdRules[NavConstants.RULE_GPS_DECAY_FACTOR] = (int)child.valueAt(19);
+                    _thresholdRules[NavConstants.RULE_GPS_DECAY_TIME_SCALE] = (int)child.valueAt(20);
+                    _thresholdRules[NavConstants.RULE_POS_DEV_COUNT] = (int)child.valueAt(21);
+                    _thresholdRules[NavConstants.RULE_HEAD_DEV_COUNT] = (int)child.valueAt(22);
+                    _thresholdRules[NavConstants.RULE_POS_DEV_REGAIN_COUNT] = (int)child.valueAt(23);
+                    _thresholdRules[NavConstants.RULE_HEAD_DEV_REGAIN_COUNT] = (int)child.valueAt(24);
                 }
 
                 // Children after the first are picked by type; value 0 of each is skipped as its
@@ -388,7 +388,7 @@ namespace AlroVia.Modules.NavCore
                             _zoomRules.Add((byte)child.valueAt(j + 1));
                         }
                     }
-                    else if (57 == nodeType)
+                    else if (NavConstants.TYPE_DEV_TUNING_RULES == nodeType)
                     {
                         // Replacing the list here drops the built-in defaults from TuningRules.
                         if (_tuningRules == null)
