@@ -242,7 +242,7 @@ namespace AlroVia.Modules.NavCore
             Edge edge = new Edge();
             // Parse header.
 
-            byte bitLengthIndex = unchecked((byte)buff[offset]);
+            byte bitLengthIndex = buff[offset];
             offset++;
 
             // ID.

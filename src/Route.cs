@@ -68,9 +68,7 @@ namespace AlroVia.Modules.NavCore
             TxNode routeNode = new TxNode();
             routeNode.addValue(2L);
             routeNode.addValue(RouteID);
-            long i = OriginSecTimeStamp;
-            i *= 100;
-            routeNode.addValue(i);
+            routeNode.addValue(OriginSecTimeStamp * 100L);
             routeNode.addValue(OriginVn);
             routeNode.addValue(OriginVe);
 

@@ -160,8 +160,7 @@ namespace AlroVia.Modules.NavCore
             }
             else
             {
-                TxNode tmpAudio = new TxNode();
-                audioNode.addChild(tmpAudio);
+                audioNode.addChild(new TxNode());
             }
 
             if (PrepAudio != null)
@@ -170,8 +169,7 @@ namespace AlroVia.Modules.NavCore
             }
             else
             {
-                TxNode tmpAudio = new TxNode();
-                audioNode.addChild(tmpAudio);
+                audioNode.addChild(new TxNode());
             }
 
             if (InfoAudio != null)
@@ -180,8 +178,7 @@ namespace AlroVia.Modules.NavCore
             }
             else
             {
-                TxNode tmpAudio = new TxNode();
-                audioNode.addChild(tmpAudio);
+                audioNode.addChild(new TxNode());
             }
             segNode.addChild(audioNode);
 
@@ -190,8 +187,7 @@ namespace AlroVia.Modules.NavCore
                 byte[] buffer = new byte[EdgeIDs.Length << 2];
                 for (int i = 0; i < EdgeIDs.Length; i++)
                 {
-                    int val = EdgeIDs[i];
-                    TxMath.GetBytes32(val, buffer, i << 2);
+                    TxMath.GetBytes32(EdgeIDs[i], buffer, i << 2);
                 }
                 segNode.setBinData(buffer);
             }
@@ -205,8 +201,7 @@ namespace AlroVia.Modules.NavCore
         public void FromTxNode(TxNode txNode)
         {
             
-            int nodeType = txNode.getNodeType();
-            if (3 != nodeType) {
+            if (3 != txNode.getNodeType()) {
                 return;
             }
             
@@ -266,8 +261,7 @@ namespace AlroVia.Modules.NavCore
                 if (edge != null)
                 {
                     TxNode tmpTxNode = new TxNode();
-                    byte[] tmp = Edge.ToBinaryBuffer(edge);
-                    tmpTxNode.setBinData(tmp);
+                    tmpTxNode.setBinData(Edge.ToBinaryBuffer(edge));
                     txNode.addChild(tmpTxNode);
                 }               
             }
@@ -284,10 +278,8 @@ namespace AlroVia.Modules.NavCore
             Edge[] edges = new Edge[count];
             for (int i = edgeIndex; i < edgeIndex + count; i++)
             {
-                TxNode tmpTxNode = txNode.childAt(i);
                 int offset = 0;
-                Edge tmpEdge = Edge.FromBinaryBuffer(tmpTxNode.getBinData(), ref offset);
-                edges[i - edgeIndex] = tmpEdge;
+                edges[i - edgeIndex] = Edge.FromBinaryBuffer(txNode.childAt(i).getBinData(), ref offset);
             }
             seg.Edges = edges;
         }
