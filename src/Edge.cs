@@ -116,9 +116,9 @@ namespace AlroVia.Modules.NavCore
             _streetName = streetName;
         }
 
-        public void SetStreetAlias(int Id, string alias)
+        public void SetStreetAlias(int id, string alias)
         {
-            _streetAliasID = Id;
+            _streetAliasID = id;
             _streetAlias = alias;
         }
 

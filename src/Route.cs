@@ -93,10 +93,10 @@ namespace AlroVia.Modules.NavCore
                 OriginVe = (int)txNode.valueAt(i);
                 int childNodes = txNode.getChildrenCount();
                 _segments = new RouteSegment[childNodes];
-                for (int i2 = 0; i2 < childNodes; i2++)
+                for (int j = 0; j < childNodes; j++)
                 {
-                    _segments[i2] = new RouteSegment();
-                    _segments[i2].FromTxNode(txNode.childAt(i2));
+                    _segments[j] = new RouteSegment();
+                    _segments[j].FromTxNode(txNode.childAt(j));
                 }
             }
         }

@@ -260,9 +260,9 @@ namespace AlroVia.Modules.NavCore
             {
                 if (edge != null)
                 {
-                    TxNode tmpTxNode = new TxNode();
-                    tmpTxNode.setBinData(Edge.ToBinaryBuffer(edge));
-                    txNode.addChild(tmpTxNode);
+                    TxNode edgeNode = new TxNode();
+                    edgeNode.setBinData(Edge.ToBinaryBuffer(edge));
+                    txNode.addChild(edgeNode);
                 }               
             }
         }
@@ -300,22 +300,22 @@ namespace AlroVia.Modules.NavCore
 
             if (EdgeIDs != null && EdgeIDs.Length > 0)
             {
-                Edge[] ees = new Edge[EdgeIDs.Length];
+                Edge[] edges = new Edge[EdgeIDs.Length];
                 int iEdge = 0;
                 for (int l = 0; l < EdgeIDs.Length; l++)
                 {
-                    Edge ee = routeManager.GetEdge(EdgeIDs[l]);
-                    if (ee == null)
+                    Edge edge = routeManager.GetEdge(EdgeIDs[l]);
+                    if (edge == null)
                     {
                         return;
                     }
-                    ees[iEdge] = ee;
-                    ee.StreetName = routeManager.GetString(ee.StreetNameID);
-                    ee.StreetAlias = routeManager.GetString(ee.StreetAliasID);
+                    edges[iEdge] = edge;
+                    edge.StreetName = routeManager.GetString(edge.StreetNameID);
+                    edge.StreetAlias = routeManager.GetString(edge.StreetAliasID);
                     iEdge++;
                 }
                  if (iEdge > 0) {
-                     Edges = ees;
+                     Edges = edges;
                  }
                  else
                  {

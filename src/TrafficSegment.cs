@@ -19,8 +19,8 @@ namespace AlroVia.Modules.NavCore
         public long Time { get; set; }
 
         public string Name { get; set; }
-        private List<string> _tMCIDs;
-        public List<string> TMCIDs { get { return _tMCIDs; } }
+        private List<string> _tmcIDs;
+        public List<string> TMCIDs { get { return _tmcIDs; } }
         private List<TrafficIncident> _incidents;
         public List<TrafficIncident> Incidents { get { return _incidents; } }
 
@@ -35,7 +35,7 @@ namespace AlroVia.Modules.NavCore
             JamTrend = 0;
             Time = 0;
             Name = string.Empty;
-            _tMCIDs = new List<string>();
+            _tmcIDs = new List<string>();
             _incidents = new List<TrafficIncident>();
         }
 
@@ -66,10 +66,10 @@ namespace AlroVia.Modules.NavCore
                 // With no ids in the node the previous list is kept rather than cleared.
                 if (msgCount > 0)
                 {
-                    _tMCIDs.Clear();
+                    _tmcIDs.Clear();
                     for (i = 0; i < msgCount; ++i)
                     {
-                        _tMCIDs.Add(node.msgAt(i + 1));
+                        _tmcIDs.Add(node.msgAt(i + 1));
                     }
                 }
 
@@ -110,9 +110,9 @@ namespace AlroVia.Modules.NavCore
 
             //TMCIDs
             int i;
-            for (i = 0; i < _tMCIDs.Count; ++i)
+            for (i = 0; i < _tmcIDs.Count; ++i)
             {
-                node.addMsg(_tMCIDs[i]);
+                node.addMsg(_tmcIDs[i]);
             }
             //Incidents
             for (i = 0; i < _incidents.Count; ++i)
